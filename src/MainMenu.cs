@@ -61,6 +61,31 @@ public class MainMenu : MonoBehaviour {
 		this.jukeBox.PlayClip("music_menu");
 	}
 	
+	void Update ()
+	{
+		if (state == State.Finished)
+			return;
+		
+		timer += Time.deltaTime;
+		float t = timer / dur;
+		zoom = Mathf.Lerp(minZoom, maxZoom, t);
+		p = Vector2.Lerp(Vector2.zero, pushMax, t);
+		// Fades in from black over blendIn and out over the last blendOut seconds.
+		blend = Mathf.Min(Mathf.Clamp01(timer / blendIn[index]), Mathf.Clamp01((dur - timer) / blendOut[index]));
+		
+		// The next image starts overlap seconds before this one ends; the last one runs to its end.
+		if (index + 1 < images.Length) {
+			if (timer >= dur - overlap[index]) {
+				index++;
+				timer = 0;
+				Fetch();
+			}
+		}
+		else if (timer >= dur) {
+			state = State.Finished;
+		}
+	}
+	
 	void OnGUI ()
 	{
 		GUI.depth = 10;

@@ -18,7 +18,7 @@ public class Timer
 	}
 }
 
-public class MathEx
+public static class MathEx
 {
 	public static bool CountDown(ref float timer)
 	{
@@ -78,7 +78,7 @@ public class MathEx
 		return currentValue;
 	}
 		
-	public static Vector3 Flatten (Vector3 input)
+	public static Vector3 Flatten (this Vector3 input)
 	{
 		input.y = 0;
 		return input;

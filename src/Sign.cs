@@ -26,6 +26,18 @@ public class Sign : Activateable {
 	public float minRadius = 4.0f;
 	public Texture2D dansk;
 
+	void Start () {
+		player = GameObject.FindGameObjectWithTag("Player").transform;
+		morph = player.GetComponent<PlayerMorph>();
+		mat = renderer.material;
+		if (Globals.IsDansk)
+			mat.mainTexture = dansk;
+		baseColor = mat.color;
+		noAlphaColor = new Color(baseColor.r, baseColor.g, baseColor.b, 0);
+		// A sign that is not activated stays hidden until Activate shows it.
+		renderer.enabled = isActivated;
+	}
+
 	void Update () {
 		if (!isActivated)
 			return;
