@@ -100,6 +100,22 @@ namespace UnityEngine
 			click = point;
 		}
 
+		/// <summary>Clicks the centre of the button last drawn with this style.</summary>
+		public static void Click(GUIStyle style)
+		{
+			var r = buttons.FindLast(b => b.style == style).rect;
+			Click(new Vector2(r.center.x, Screen.height - r.center.y));
+		}
+
+		/// <summary>Puts the mouse over a world point, as the main camera sees it.</summary>
+		public static void MouseAt(Vector3 world)
+		{
+			var cam = Camera.main;
+			var local = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
+			float tan = (float)Math.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2), aspect = (float)Screen.width / Screen.height;
+			Input.mousePosition = new Vector3((local.x / local.z / tan / aspect + 1) * Screen.width / 2, (local.y / local.z / tan + 1) * Screen.height / 2, 0);
+		}
+
 		public static void Run(float seconds)
 		{
 			for (float t = 0; t < seconds - 1e-4f; t += 0.02f)

@@ -8,7 +8,7 @@ public class PlayerTests : SceneTest
 	{
 		var player = Player();
 		Host.Run(0.2f);
-		MouseAt(new Vector3(10, 0, 0));
+		Host.MouseAt(new Vector3(10, 0, 0));
 		Host.Hold("Move");
 		Host.Run(1f);
 		Assert.True(Vector3.Dot(player.transform.forward, Vector3.right) > 0.99f);
