@@ -23,11 +23,28 @@ public abstract class SceneTest
 
 	protected static PlayerMovement Player(Vector3 position = default(Vector3)) { return Levels.Player(position); }
 
+	/// <summary>Starts over from a level as the game loads it.</summary>
+	protected static void Level(string name)
+	{
+		Host.Reset();
+		Levels.Register();
+		Host.Load(name);
+		Host.Frame(0.02f);
+	}
+
+	protected static T Find<T>() where T : Object { return (T)Object.FindObjectsOfType(typeof(T))[0]; }
+
+	/// <summary>Clicks a button of the last frame, then runs that frame and the next, which shows the result.</summary>
 	protected static void Click(GUIStyle style)
 	{
 		Host.Click(style);
 		Host.Frame(0.02f);
+		Host.Frame(0.02f);
 	}
+
+	protected static bool Drew(Texture texture) { return System.Linq.Enumerable.Any(Host.Drawn, d => d.texture == texture); }
+
+	protected static AudioSource Source(Component owner, string clip) { return System.Linq.Enumerable.Single(owner.GetComponents<AudioSource>(), s => s.clip.name == clip); }
 
 	protected static void Press(string button)
 	{
