@@ -75,18 +75,23 @@ public static class Levels
 		checkpoint.center = Vector3.up;
 		checkpoint.gameObject.AddComponent<Checkpoint>();
 
-		var fan = new GameObject("Fan");
-		fan.transform.position = new Vector3(8, 0, 12);
-		var blow = Box("Wind", fan.transform.position + new Vector3(0, 1, 3), new Vector3(2, 2, 6), true);
-		blow.transform.parent = fan.transform;
-		var end = new GameObject("WindEnd");
-		end.transform.position = fan.transform.position + new Vector3(0, 0, 6);
-		end.transform.parent = blow.transform;
-		var fanBlow = blow.gameObject.AddComponent<FanBlow>();
-		fanBlow.steam = fan.AddComponent<ParticleEmitter>();
-
 		var button = PressureButton(new Vector3(0, 0.1f, 12));
-		button.activations = new Activateable[] { fanBlow };
+		button.activations = new Activateable[] { Fan(new Vector3(8, 0, 12)) };
+	}
+
+	/// <summary>A fan blowing along +z: its wind is a trigger child, which reaches to the wind's own child.</summary>
+	public static FanBlow Fan(Vector3 position)
+	{
+		var fan = new GameObject("Fan");
+		fan.transform.position = position;
+		var wind = Box("Wind", position + new Vector3(0, 1, 3), new Vector3(2, 2, 6), true);
+		wind.transform.parent = fan.transform;
+		var end = new GameObject("WindEnd");
+		end.transform.position = position + new Vector3(0, 0, 6);
+		end.transform.parent = wind.transform;
+		var blow = wind.gameObject.AddComponent<FanBlow>();
+		blow.steam = fan.AddComponent<ParticleEmitter>();
+		return blow;
 	}
 
 	public static PressureButton PressureButton(Vector3 position)

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
-		public string name { get { return objectName; } set { objectName = value; } }
+		public virtual string name { get { return objectName; } set { objectName = value; } }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -90,8 +90,11 @@ namespace UnityEngine
 				if (GetComponent(r.m_Type0) == null)
 					AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(type);
+			// As Unity's serialization does, public arrays and lists start empty, never null.
+			foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				if (f.GetValue(c) == null && (f.FieldType.IsArray || typeof(IList).IsAssignableFrom(f.FieldType)))
+					f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
 			c.gameObject = this;
-			c.name = name;
 			components.Add(c);
 			Host.Awake(c);
 			return c;
@@ -170,6 +173,7 @@ namespace UnityEngine
 		internal bool awoken, started;
 
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
+		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public Transform transform { get { return owner.transform; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 

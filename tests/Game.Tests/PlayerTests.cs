@@ -69,11 +69,8 @@ public class PlayerTests : SceneTest
 	[Fact]
 	public void ThePlayerRidesATurningGear()
 	{
-		var player = Player(new Vector3(3, 0.5f, 0));
-		var gear = Box("Gear", Vector3.zero, new Vector3(8, 1, 8));
-		gear.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		gear.gameObject.AddComponent<MeshRenderer>();
-		gear.gameObject.AddComponent<CogTurner>().turnSpeed = 90;
+		var player = Player(new Vector3(3, 0.25f, 0));
+		Gear("Gear", 90, 4, true);
 		Host.Run(1);
 		// A quarter turn about the gear's axis carries the player from +x round toward -z.
 		Assert.True(player.transform.position.z < -1.5f);
@@ -95,19 +92,15 @@ public class PlayerTests : SceneTest
 	[Fact]
 	public void NoJumpOnAGearThatPreventsItNorAsTheDemon()
 	{
-		var player = Player(new Vector3(0, 0.5f, 0));
-		var gear = Box("Gear", Vector3.zero, new Vector3(8, 1, 8));
-		gear.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		gear.gameObject.AddComponent<MeshRenderer>();
-		var cog = gear.gameObject.AddComponent<CogTurner>();
-		cog.turnSpeed = 0;
+		var player = Player(new Vector3(0, 0.25f, 0));
+		var cog = Gear("Gear", 0, 4, true);
 		cog.preventJumping = true;
 		Host.Run(0.2f);
 		Host.Hold("Jump");
 		Host.Run(0.5f);
 		Assert.True(player.IsGrounded);
 		Host.Release("Jump");
-		gear.transform.position = new Vector3(50, 0, 50);
+		cog.transform.position = new Vector3(50, 0, 50);
 		Host.Run(0.5f);
 		MorphToDemon();
 		Host.Hold("Jump");
@@ -262,14 +255,7 @@ public class PlayerTests : SceneTest
 	public void AFanPushesSmokeButNotTheGirl()
 	{
 		var player = Player(new Vector3(0, 0, 1));
-		var fan = new GameObject("Fan");
-		var wind = Box("Wind", new Vector3(0, 1, 3), new Vector3(2, 2, 6), true);
-		wind.transform.parent = fan.transform;
-		var end = new GameObject("WindEnd");
-		end.transform.position = new Vector3(0, 0, 6);
-		end.transform.parent = wind.transform;
-		var blow = wind.gameObject.AddComponent<FanBlow>();
-		blow.steam = fan.AddComponent<ParticleEmitter>();
+		var blow = Levels.Fan(Vector3.zero);
 		Host.Run(0.3f);
 		Assert.Equal(1, player.transform.position.z, 3);
 		BlowSmoke(player);

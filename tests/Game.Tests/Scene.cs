@@ -4,6 +4,16 @@ using Xunit;
 // The engine's state is static, as in Unity, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>Counts what it is told, as a door or a lamp in a level would act on it.</summary>
+public class Switch : Activateable
+{
+	public int on, off;
+	public float value = -1;
+	public override void Activate() { on++; }
+	public override void Deactivate() { off++; }
+	public override void AdjustValue(float x) { value = x; }
+}
+
 /// <summary>
 /// Each test starts from an empty scene holding a Hub and a Globals, as every level does, and builds
 /// on it with the start's level pieces.
@@ -20,6 +30,21 @@ public abstract class SceneTest
 	protected static T New<T>(string name, Vector3 position = default(Vector3)) where T : Component { return Levels.New<T>(name, position); }
 
 	protected static BoxCollider Box(string name, Vector3 position, Vector3 size, bool trigger = false) { return Levels.Box(name, position, size, trigger); }
+
+	protected static BoxCollider Ground() { return Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200)); }
+
+	/// <summary>A gear turning about y, drawn, and a kinematic body when it is a platform.</summary>
+	protected static CogTurner Gear(string name, float speed, float radius = 1, bool platform = false)
+	{
+		var gear = Box(name, Vector3.zero, new Vector3(radius * 2, 0.5f, radius * 2));
+		gear.gameObject.AddComponent<MeshRenderer>();
+		if (platform)
+			gear.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		var cog = gear.gameObject.AddComponent<CogTurner>();
+		cog.turnSpeed = speed;
+		cog.radius = radius;
+		return cog;
+	}
 
 	protected static PlayerMovement Player(Vector3 position = default(Vector3)) { return Levels.Player(position); }
 
