@@ -17,7 +17,7 @@ public static class Levels
 	{
 		var g = new GameObject(name);
 		g.transform.position = position;
-		return g.AddComponent<T>();
+		return g.GetComponent<T>() ?? g.AddComponent<T>();
 	}
 
 	public static BoxCollider Box(string name, Vector3 position, Vector3 size, bool trigger = false)

@@ -24,7 +24,12 @@ namespace UnityEngine
 		public int passCount { get { return 1; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName); }
-		public Color GetColor(string propertyName) { return colors[propertyName]; }
+		public Color GetColor(string propertyName)
+		{
+			Color c;
+			colors.TryGetValue(propertyName, out c);
+			return c;
+		}
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 		public bool SetPass(int pass) { return true; }
 		internal Material Clone()
