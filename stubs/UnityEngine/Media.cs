@@ -164,7 +164,6 @@ namespace UnityEngine
 	{
 		string current;
 		List<string> queued = new List<string>();
-		public bool isPlaying { get { return current != null; } }
 		public bool IsPlaying(string name) { return current == name; }
 		public bool Play() { current = current ?? "default"; return true; }
 		public bool Play(string animation) { current = animation; queued.Clear(); return true; }
@@ -176,7 +175,6 @@ namespace UnityEngine
 	public class AnimationEvent
 	{
 		public string functionName;
-		public float time;
 	}
 
 	public struct Particle

@@ -184,7 +184,6 @@ namespace UnityEngine
 		public Animation animation { get { return owner.animation; } }
 		public ParticleEmitter particleEmitter { get { return owner.particleEmitter; } }
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 		public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component
@@ -226,7 +225,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
 		public Vector3 position

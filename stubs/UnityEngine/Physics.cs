@@ -123,7 +123,6 @@ namespace UnityEngine
 		}
 
 		public void AddForce(Vector3 force, ForceMode mode) { velocity += Change(force, mode); }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddTorque(Vector3 torque, ForceMode mode) { angularVelocity += Change(torque, mode); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
@@ -153,7 +152,6 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision : IEnumerable
@@ -162,7 +160,6 @@ namespace UnityEngine
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public Transform transform { get { return collider.transform; } }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public IEnumerator GetEnumerator() { return contacts.GetEnumerator(); }
 	}
@@ -173,7 +170,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public static class Physics
@@ -297,7 +293,7 @@ namespace UnityEngine
 						abody.transform.position += normal * depth;
 					var relative = abody.velocity - (bbody != null ? bbody.velocity : Vector3.zero);
 					nowTouching[(a, b)] = new Collision { collider = b, relativeVelocity = relative,
-						contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = a, otherCollider = b } } };
+						contacts = new[] { new ContactPoint { point = point, normal = normal } } };
 					stops.Add((abody, normal));
 					if (Dynamic(bbody))
 						stops.Add((bbody, -normal));
@@ -308,7 +304,7 @@ namespace UnityEngine
 				var ab = pair.Value;
 				var c = ab.contacts[0];
 				var ba = new Collision { collider = pair.Key.Item1, relativeVelocity = -ab.relativeVelocity,
-					contacts = new[] { new ContactPoint { point = c.point, normal = -c.normal, thisCollider = c.otherCollider, otherCollider = c.thisCollider } } };
+					contacts = new[] { new ContactPoint { point = c.point, normal = -c.normal } } };
 				string message = touching.ContainsKey(pair.Key) ? "OnCollisionStay" : "OnCollisionEnter";
 				Send(pair.Key.Item1, message, ab);
 				Send(pair.Key.Item2, message, ba);

@@ -150,7 +150,7 @@ public class PlayerTests : SceneTest
 		Assert.Equal(0, player.transform.position.z, 3);
 		Host.Release("Morph");
 		Host.Run(0.5f);
-		Assert.True(Mathf.Abs(player.transform.position.z) > 0.5f);
+		Assert.True(System.Math.Abs(player.transform.position.z) > 0.5f);
 	}
 
 	[Fact]
