@@ -1,6 +1,6 @@
-// The host's part, which Unity itself plays: the scene, the frame loop, coroutines, the input a
-// player gives, level loading through scene builders registered by name, and the physics step.
-// It is not a Unity class; the start and the tests drive the game through it.
+// Stand-in for the host's part, which Unity itself plays: the scene, the frame loop, coroutines,
+// the input a player gives, level loading through scene builders registered by name, and the
+// physics step. It is not a Unity class; the start and the tests drive the game through it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
