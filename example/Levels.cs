@@ -28,6 +28,8 @@ public static class Levels
 		return box;
 	}
 
+	public static BoxCollider Ground() { return Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200)); }
+
 	public static AudioClip[] Clips(params string[] names) { return names.Select(n => new AudioClip(n, 1)).ToArray(); }
 
 	/// <summary>Gives every texture and button style of a script a blank placeholder, as its art.</summary>
@@ -105,7 +107,7 @@ public static class Levels
 	/// <summary>The player as the levels hold one, on the ground, with the main camera following it.</summary>
 	public static PlayerMovement Player(Vector3 position)
 	{
-		Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200));
+		Ground();
 		var player = new GameObject("Player") { tag = "Player" };
 		player.transform.position = position;
 		player.AddComponent<Rigidbody>();

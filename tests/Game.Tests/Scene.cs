@@ -31,7 +31,7 @@ public abstract class SceneTest
 
 	protected static BoxCollider Box(string name, Vector3 position, Vector3 size, bool trigger = false) { return Levels.Box(name, position, size, trigger); }
 
-	protected static BoxCollider Ground() { return Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200)); }
+	protected static BoxCollider Ground() { return Levels.Ground(); }
 
 	/// <summary>A gear turning about y, drawn, and a kinematic body when it is a platform.</summary>
 	protected static CogTurner Gear(string name, float speed, float radius = 1, bool platform = false)
