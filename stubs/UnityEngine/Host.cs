@@ -175,20 +175,19 @@ namespace UnityEngine
 			return t.gameObject;
 		}
 
-		static List<MonoBehaviour> Behaviours()
+		/// <summary>The components of a type on active scene objects, as a list that changes to the scene leave alone.</summary>
+		internal static List<T> Live<T>() where T : Component
 		{
-			var list = new List<MonoBehaviour>();
-			foreach (var g in scene.ToArray())
+			var list = new List<T>();
+			foreach (var g in scene)
 				if (g.live)
-					foreach (var c in g.components.ToArray())
-						if (c is MonoBehaviour && !c.destroyed)
-							list.Add((MonoBehaviour)c);
+					list.AddRange(g.GetComponents<T>());
 			return list;
 		}
 
 		static void RunStarts()
 		{
-			foreach (var b in Behaviours())
+			foreach (var b in Live<MonoBehaviour>())
 				if (b.enabled && !b.started) {
 					b.started = true;
 					Call(b, "Start", null);
@@ -197,8 +196,8 @@ namespace UnityEngine
 
 		static void Broadcast(string message)
 		{
-			foreach (var b in Behaviours())
-				if (b.enabled && b.started && !b.destroyed && b.gameObject.live)
+			foreach (var b in Live<MonoBehaviour>())
+				if (b.enabled && b.started && b.gameObject.live)
 					Call(b, message, null);
 		}
 

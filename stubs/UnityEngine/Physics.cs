@@ -204,16 +204,7 @@ namespace UnityEngine
 			inside.Clear();
 		}
 
-		static List<Collider> Colliders()
-		{
-			var list = new List<Collider>();
-			foreach (var g in Host.scene)
-				if (g.live)
-					foreach (var c in g.components)
-						if (c is Collider && ((Collider)c).enabled && !c.destroyed)
-							list.Add((Collider)c);
-			return list;
-		}
+		static List<Collider> Colliders() { return Host.Live<Collider>().FindAll(c => c.enabled); }
 
 		static bool Solid(Collider c)
 		{
@@ -250,13 +241,7 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			var colliders = Colliders();
-			var bodies = new List<Rigidbody>();
-			foreach (var g in Host.scene)
-				if (g.live)
-					foreach (var body in g.GetComponents<Rigidbody>())
-						bodies.Add(body);
-
-			foreach (var body in bodies)
+			foreach (var body in Host.Live<Rigidbody>())
 				if (Dynamic(body)) {
 					body.velocity += gravity * dt;
 					body.transform.position += body.velocity * dt;

@@ -226,7 +226,7 @@ public class PlayerTests : SceneTest
 		Assert.Equal(10, player.transform.position.z, 3);
 	}
 
-	static void BlowSmoke(PlayerMovement player)
+	static void BlowSmoke()
 	{
 		Host.Run(0.1f);
 		Host.Hold("Morph");
@@ -240,7 +240,7 @@ public class PlayerTests : SceneTest
 		var blower = New<SmokeBlower>("Blower", new Vector3(0, 1, -1));
 		blower.size = new Vector3(2, 2, 10);
 		blower.powerAtEnd = 0;
-		BlowSmoke(player);
+		BlowSmoke();
 		float nearMouth = player.rigidbody.velocity.z;
 		Assert.True(nearMouth > 5);
 		player.transform.position = new Vector3(0, 0, 7);
@@ -258,7 +258,7 @@ public class PlayerTests : SceneTest
 		var blow = Levels.Fan(Vector3.zero);
 		Host.Run(0.3f);
 		Assert.Equal(1, player.transform.position.z, 3);
-		BlowSmoke(player);
+		BlowSmoke();
 		Assert.True(player.rigidbody.velocity.z > 5);
 		blow.Activate();
 		Assert.False(blow.steam.emit);
