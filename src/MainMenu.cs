@@ -67,11 +67,6 @@ public class MainMenu : MonoBehaviour {
 			return;
 		
 		timer += Time.deltaTime;
-		float t = timer / dur;
-		zoom = Mathf.Lerp(minZoom, maxZoom, t);
-		p = Vector2.Lerp(Vector2.zero, pushMax, t);
-		// Fades in from black over blendIn and out over the last blendOut seconds.
-		blend = Mathf.Min(Mathf.Clamp01(timer / blendIn[index]), Mathf.Clamp01((dur - timer) / blendOut[index]));
 		
 		// The next image starts overlap seconds before this one ends; the last one runs to its end.
 		if (index + 1 < images.Length) {
@@ -84,6 +79,12 @@ public class MainMenu : MonoBehaviour {
 		else if (timer >= dur) {
 			state = State.Finished;
 		}
+		
+		float t = timer / dur;
+		zoom = Mathf.Lerp(minZoom, maxZoom, t);
+		p = Vector2.Lerp(Vector2.zero, pushMax, t);
+		// Fades in from black over blendIn and out over the last blendOut seconds.
+		blend = Mathf.Min(Mathf.Clamp01(timer / blendIn[index]), Mathf.Clamp01((dur - timer) / blendOut[index]));
 	}
 	
 	void OnGUI ()

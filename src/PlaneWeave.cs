@@ -17,13 +17,13 @@ public class PlaneWeave : MonoBehaviour {
 	}
 	
 	void Start () {
-		// Markers read their weaver from their first Update on.
-		foreach (DetectiveModeMarker marker in FindObjectsOfType(typeof(DetectiveModeMarker)))
-			marker.weaver = this;
 		Update();
 	}
 	
 	void Update () {
 		weaveFactor = Mathf.Clamp01(SmoothRandom.Get(flickerSpeed));
+		// Markers read their weaver from their first Update on, later ones too.
+		foreach (DetectiveModeMarker marker in FindObjectsOfType(typeof(DetectiveModeMarker)))
+			marker.weaver = this;
 	}
 }

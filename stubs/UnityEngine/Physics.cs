@@ -106,9 +106,11 @@ namespace UnityEngine
 		public bool isKinematic;
 		public bool detectCollisions = true;
 		public RigidbodyInterpolation interpolation;
+		internal bool moved;
 
 		public void MovePosition(Vector3 position)
 		{
+			moved = true;
 			velocity = (position - transform.position) / Time.fixedDeltaTime;
 			transform.position = position;
 		}
@@ -117,6 +119,7 @@ namespace UnityEngine
 		{
 			float angle;
 			Vector3 axis;
+			moved = true;
 			(rotation * Quaternion.Inverse(transform.rotation)).ToAngleAxis(out angle, out axis);
 			angularVelocity = axis * (angle * Mathf.Deg2Rad / Time.fixedDeltaTime);
 			transform.rotation = rotation;
@@ -241,7 +244,7 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			var colliders = Colliders();
-			foreach (var body in Host.Live<Rigidbody>())
+			foreach (var body in Host.Live<Rigidbody>()) {
 				if (Dynamic(body)) {
 					body.velocity += gravity * dt;
 					body.transform.position += body.velocity * dt;
@@ -249,6 +252,11 @@ namespace UnityEngine
 					if (w > 0)
 						body.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, body.angularVelocity) * body.transform.rotation;
 				}
+				// A kinematic body keeps the velocity of a move only for the step it was moved in.
+				else if (!body.moved)
+					body.velocity = body.angularVelocity = Vector3.zero;
+				body.moved = false;
+			}
 
 			var nowTouching = new Dictionary<(Collider, Collider), Collision>();
 			var nowInside = new HashSet<(Collider, Collider)>();
