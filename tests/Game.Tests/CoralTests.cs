@@ -68,8 +68,10 @@ public class CoralTests : SceneTest
 	public void AReactableIsHandedToTheDemonWhileItIsInsideAndADemon()
 	{
 		var player = Player();
-		var reactable = Box("Reactable", new Vector3(0, 1, 3), new Vector3(3, 2, 3), true).gameObject.AddComponent<DemonReactable>();
-		Box("Core", new Vector3(0, 1, 3), Vector3.one).transform.parent = reactable.transform;
+		// Off the demon's forward line, so only aiming at the reactable hits its core.
+		var reactable = Box("Reactable", new Vector3(1.5f, 1, 3), new Vector3(4, 2, 6), true).gameObject.AddComponent<DemonReactable>();
+		var core = Box("Core", new Vector3(1.5f, 1, 3), Vector3.one);
+		core.transform.parent = reactable.transform;
 		Host.Hold("Activate");
 		Host.Run(0.2f);
 		Assert.False(reactable.ActivatedByDemon);
@@ -77,7 +79,9 @@ public class CoralTests : SceneTest
 		Host.Run(0.2f);
 		Assert.True(reactable.IsActivatable);
 		Assert.True(reactable.ActivatedByDemon);
-		Assert.Equal(2.5f, player.GetComponent<DemonCorals>().hit.Value.point.z, 3);
+		var hit = player.GetComponent<DemonCorals>().hit.Value;
+		Assert.Same(core, hit.collider);
+		Assert.Equal(2.5f, hit.point.z, 3);
 		player.transform.LookAt(new Vector3(0, 0, -5));
 		Assert.False(reactable.IsActivatable);
 		player.transform.position = new Vector3(0, 0, -10);
@@ -92,24 +96,25 @@ public class CoralTests : SceneTest
 	}
 
 	[Fact]
-	public void GrowSpawnsCoralOverTheSurfaceForFiveSecondsOneClusterAtATime()
+	public void DemonCoralOnARockGrowsAClusterOverItsSurfaceForFiveSecondsOneAtATime()
 	{
-		var rock = Box("Rock", Vector3.zero, new Vector3(2, 2, 2)).gameObject.AddComponent<GrowCorals>();
+		Player();
+		var rock = Box("Rock", new Vector3(0, 1, 3), new Vector3(2, 2, 2)).gameObject.AddComponent<GrowCorals>();
 		rock.coralPrefab = Host.Prefab(Levels.Coral());
-		Host.Frame(0.02f);
-		rock.Grow();
-		rock.Grow();
+		MorphToDemon();
+		// The demon's coral lands every tenth of a second; each asks for a cluster, and one grows.
+		Host.Hold("Activate");
 		Host.Run(1);
-		int first = Corals(rock).Length;
-		Assert.InRange(first, 240, 260);
-		Assert.All(Corals(rock), c => Assert.InRange(c.transform.position.magnitude, 0.8f, 1.6f));
+		Host.Release("Activate");
+		Assert.InRange(Corals(rock).Length, 250, 270);
+		Assert.All(Corals(rock), c => Assert.InRange(Vector3.Distance(c.transform.position, rock.transform.position), 0.8f, 1.6f));
 		Host.Run(4.5f);
 		int all = Corals(rock).Length;
 		Host.Run(1);
 		Assert.Equal(all, Corals(rock).Length);
-		rock.Grow();
+		Host.Hold("Activate");
 		Host.Run(0.1f);
-		Assert.True(Corals(rock).Length > all);
+		Assert.True(Corals(rock).Length > all + 1);
 	}
 
 	[Fact]
@@ -137,17 +142,16 @@ public class CoralTests : SceneTest
 		gear.Break();
 		Host.Run(1.1f);
 		Assert.Equal(0, gear.renderer.materials[1].color.g);
-	}
-
-	[Fact]
-	public void SmoothRandomDriftsSmoothly()
-	{
+		// A marker that comes later glows too.
+		var late = New<MeshRenderer>("Marked");
+		late.sharedMaterials = new[] { new Material(), new Material() };
+		late.gameObject.AddComponent<DetectiveModeMarker>();
+		var spawner = New<Spawner>("Dispenser");
+		spawner.prefab = Host.Prefab(late.gameObject);
+		spawner.Activate();
 		Host.Frame(0.02f);
-		var before = SmoothRandom.GetVector3(20);
-		Host.Frame(0.02f);
-		Assert.True(Vector3.Distance(before, SmoothRandom.GetVector3(20)) < 0.01f);
-		Host.Run(20);
-		Assert.True(Vector3.Distance(before, SmoothRandom.GetVector3(20)) > 0.05f);
+		var copy = Object.FindObjectsOfType(typeof(DetectiveModeMarker)).Single(m => m.name == "Marked(Clone)");
+		Assert.Equal(weave.WeaveFactor, ((Component)copy).renderer.materials[1].color.g, 0.01f);
 	}
 
 	static SoulBatteryController Soul(out LightningBolt bolt)

@@ -19,11 +19,18 @@ public class MenuTests : SceneTest
 		var image = Host.Drawn.Where(d => d.texture == slides.images[0]).ElementAt(1).rect;
 		Assert.InRange(image.width, 1.09f * Screen.width, 1.11f * Screen.width);
 		Assert.True(image.x < -0.1f * Screen.width / 2);
-		// The next one starts one second of overlap before the six seconds end.
-		Host.Run(2.1f);
-		Assert.Equal(1, slides.index);
+		// The next one starts one second of overlap before the six seconds end, from black at its
+		// own start zoom.
+		while (slides.index == 0)
+			Host.Frame(0.02f);
+		Assert.InRange(Time.time, 4.99f, 5.03f);
+		Assert.Equal(0, slides.blend);
+		Assert.Equal(1.1f * Screen.width, Host.Drawn.Where(d => d.texture == slides.images[1]).ElementAt(1).rect.width, 0);
+		// The last one fades out over its final second, then the slideshow ends.
+		Host.Run(5.5f);
+		Assert.InRange(slides.blend, 0.45f, 0.55f);
 		Assert.Equal(MainMenu.State.Running, slides.state);
-		Host.Run(6);
+		Host.Run(0.6f);
 		Assert.Equal(MainMenu.State.Finished, slides.state);
 	}
 
@@ -109,13 +116,16 @@ public class MenuTests : SceneTest
 	[Fact]
 	public void SettingsSurviveALevelLoad()
 	{
+		var first = Find<Globals>();
 		Globals.AudioIsOn = false;
+		Globals.MusicIsOn = true;
 		Globals.IsDansk = true;
 		Levels.Register();
 		Application.LoadLevel("plateau_2");
 		Host.Frame(0.02f);
 		Host.Frame(0.02f);
-		Assert.Single(Object.FindObjectsOfType(typeof(Globals)));
+		Assert.Same(first, Assert.Single(Object.FindObjectsOfType(typeof(Globals))));
+		Assert.True(Globals.MusicIsOn);
 		Assert.True(Globals.IsDansk);
 		Assert.False(Globals.AudioIsOn);
 		Assert.Equal(0, AudioListener.volume);

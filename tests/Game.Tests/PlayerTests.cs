@@ -38,23 +38,13 @@ public class PlayerTests : SceneTest
 	}
 
 	[Fact]
-	public void TheDemonsTopSpeedIsItsOwn()
-	{
-		var player = Player();
-		MorphToDemon();
-		Host.MouseAt(new Vector3(0, 0, 10));
-		Host.Hold("Move");
-		Host.Run(1f);
-		Assert.Equal(player.speedOfDemon, player.CurrentSpeed, 2);
-	}
-
-	[Fact]
 	public void WalkingOffAnEdgeFallsOnlyAfterTheAirtimeDelayAndLands()
 	{
 		var player = Player(new Vector3(0, 6, 0));
 		var heard = player.gameObject.AddComponent<Listener>();
 		Box("Ledge", new Vector3(0, 5.5f, 0), new Vector3(2, 1, 2));
 		Host.Run(0.2f);
+		player.GetComponent<PlayerDead>().dieWhenFall = false;
 		player.transform.position = new Vector3(5, 6, 0);
 		Host.Run(0.16f);
 		Assert.Equal(0, heard.falls);
@@ -64,16 +54,24 @@ public class PlayerTests : SceneTest
 		Host.Run(1);
 		Assert.Equal(1, heard.landings);
 		Assert.True(player.IsGrounded);
+		Assert.Equal(5, player.transform.position.x, 3);
+		Assert.Equal(0, player.transform.position.y, 1);
 	}
 
 	[Fact]
 	public void ThePlayerRidesATurningGear()
 	{
 		var player = Player(new Vector3(3, 0.25f, 0));
-		Gear("Gear", 90, 4, true);
+		var gear = Gear("Gear", 90, 4, true);
 		Host.Run(1);
 		// A quarter turn about the gear's axis carries the player from +x round toward -z.
 		Assert.True(player.transform.position.z < -1.5f);
+		// A broken gear stops, and so does the player on it.
+		gear.Break();
+		Host.Frame(0.02f);
+		var stop = player.transform.position;
+		Host.Run(1);
+		Assert.True(Vector3.Distance(stop, player.transform.position) < 0.01f);
 	}
 
 	[Fact]
@@ -100,8 +98,7 @@ public class PlayerTests : SceneTest
 		Host.Run(0.5f);
 		Assert.True(player.IsGrounded);
 		Host.Release("Jump");
-		cog.transform.position = new Vector3(50, 0, 50);
-		Host.Run(0.5f);
+		player.transform.position = new Vector3(20, 0, 0);
 		MorphToDemon();
 		Host.Hold("Jump");
 		Host.Run(0.5f);
@@ -274,6 +271,7 @@ public class PlayerTests : SceneTest
 		Host.Hold("Move");
 		Host.Run(1.6f);
 		Assert.True(crate.transform.position.z > 4);
+		Assert.Equal(player.speedOfDemon, player.CurrentSpeed, 2);
 	}
 
 	[Fact]

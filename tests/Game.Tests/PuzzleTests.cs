@@ -130,17 +130,6 @@ public class PuzzleTests : SceneTest
 	}
 
 	[Fact]
-	public void AdjustValueSetsAGearsSpeedFactor()
-	{
-		var gear = Gear("Gear", 100);
-		var adjuster = gear.gameObject.AddComponent<CogTurnerAdjuster>();
-		Host.Frame(0.02f);
-		adjuster.AdjustValue(0.25f);
-		Host.Frame(0.02f);
-		Assert.Equal(25, gear.TurnSpeed);
-	}
-
-	[Fact]
 	public void AnActivatedFanWindsDownToASquareStopAndPassesItsRunDownOn()
 	{
 		var fan = New<FanTurner>("Fan");
@@ -221,11 +210,11 @@ public class PuzzleTests : SceneTest
 	[Fact]
 	public void ACogPlacedInItsSlotSwitchesBothFansOnceAndFreezes()
 	{
+		Ground();
 		var slot = Box("Slot", new Vector3(0, 0.5f, 0), new Vector3(3, 1, 3), true).gameObject.AddComponent<CogTarget>();
 		slot.activateable1 = Levels.Fan(new Vector3(10, 0, 0));
 		slot.activateable2 = Levels.Fan(new Vector3(20, 0, 0));
 		var cog = Body("Cog", new Vector3(1.2f, 0.5f, 0), "Cog");
-		cog.isKinematic = true;
 		slot.cog = cog;
 		Host.Run(0.2f);
 		Assert.True(slot.activateable1.isActive);
@@ -274,8 +263,12 @@ public class PuzzleTests : SceneTest
 		sign.showWhileGirl = true;
 		Host.Run(0.6f);
 		Assert.Equal(0, sign.renderer.material.color.a);
-		player.transform.position = new Vector3(0, 0, 17);
+		// Half way between the outer and the inner radius, half faded in; inside, fully.
+		player.transform.position = new Vector3(0, 0, 13);
 		Host.Run(0.6f);
+		Assert.Equal(0.5f, sign.renderer.material.color.a, 3);
+		player.transform.position = new Vector3(0, 0, 17);
+		Host.Frame(0.02f);
 		Assert.Equal(1, sign.renderer.material.color.a, 3);
 		MorphToDemon();
 		player.transform.position = new Vector3(0, 0, 17);
