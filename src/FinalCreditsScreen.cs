@@ -54,7 +54,9 @@ public class FinalCreditsScreen : Activateable
 			Color writeColor = new Color(1, 1, 1, 1);
 			GUI.color = writeColor;
 			
-			timer += Time.deltaTime;
+			// OnGUI runs once for each GUI event, so the timer advances on the repaint alone.
+			if (Event.current.type == EventType.Repaint)
+				timer += Time.deltaTime;
 			// After 10 seconds in the fade the credits start with the music, and the timer is
 			// reused as the scroll offset.
 			if (timer > 10f) {
@@ -100,7 +102,8 @@ public class FinalCreditsScreen : Activateable
 			GUI.EndGroup();
 			
 			// Scroll speed is proportional to the list height, at 1.5% of that height per second.
-			timer += Time.deltaTime * scaledWidth * 0.015f;
+			if (Event.current.type == EventType.Repaint)
+				timer += Time.deltaTime * scaledWidth * 0.015f;
 			
 			// The credits end when the music finishes, not when the list has scrolled out of view.
 			if (!audio.isPlaying) {

@@ -147,13 +147,13 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				GUI.color = col2;
 				GUI.DrawTexture(loadingImage, loading);
 				
-				// OnGUI runs several times per frame (layout and repaint events), so adding
-				// Time.deltaTime here advances the timer more than once per frame.
+				// OnGUI runs several times per frame (layout and repaint events), so the timer
+				// advances on the repaint alone.
 				if (loadingTimer > 3)
 				{
 					Application.LoadLevel("plateau_2");
 				}
-				else
+				else if (Event.current.type == EventType.Repaint)
 				{
 					loadingTimer += Time.deltaTime;
 				}
@@ -320,7 +320,8 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				
 				// About 3% of the list height per second, so one full pass takes roughly 33
 				// seconds plus the screen height.
-				creditsPos += Time.deltaTime * creditHeight * 0.03f;
+				if (Event.current.type == EventType.Repaint)
+					creditsPos += Time.deltaTime * creditHeight * 0.03f;
 				
 				// Returns to the menu once the list's bottom has scrolled past the top, and resets
 				// for the next viewing.

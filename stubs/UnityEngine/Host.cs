@@ -122,7 +122,7 @@ namespace UnityEngine
 				Frame(0.02f);
 		}
 
-		/// <summary>One frame: starts, the fixed steps due, Update, coroutines, LateUpdate, rendering, OnGUI, then destroys and a pending level load.</summary>
+		/// <summary>One frame: starts, the fixed steps due, Update, coroutines, LateUpdate, rendering, OnGUI for each GUI event, then destroys and a pending level load.</summary>
 		public static void Frame(float dt)
 		{
 			frame++;
@@ -143,10 +143,14 @@ namespace UnityEngine
 			StepCoroutines();
 			Broadcast("LateUpdate");
 			Broadcast("OnRenderObject");
-			GUI.Reset();
 			drawn.Clear();
 			buttons.Clear();
-			Broadcast("OnGUI");
+			// OnGUI runs once for each GUI event, as in Unity: a layout, the click if there is one, and a repaint.
+			foreach (var type in click.HasValue ? new[] { EventType.Layout, EventType.MouseUp, EventType.Repaint } : new[] { EventType.Layout, EventType.Repaint }) {
+				GUI.Reset();
+				Event.current.type = type;
+				Broadcast("OnGUI");
+			}
 			click = null;
 			for (int i = 0; i < destroys.Count; i++)
 				if (destroys[i].Value <= Time.time) {

@@ -45,6 +45,15 @@ namespace UnityEngine
 
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
+	public enum EventType { MouseUp, Repaint, Layout }
+
+	/// <summary>The GUI event that the current OnGUI call handles.</summary>
+	public class Event
+	{
+		public static Event current = new Event();
+		public EventType type;
+	}
+
 	public class GUIStyleState
 	{
 		public Texture2D background;
@@ -67,15 +76,17 @@ namespace UnityEngine
 		public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
 		{
-			Host.drawn.Add(new Host.Drawing { rect = Screen(position), texture = image, color = color });
+			if (Event.current.type == EventType.Repaint)
+				Host.drawn.Add(new Host.Drawing { rect = Screen(position), texture = image, color = color });
 		}
 
-		/// <summary>True in the frame whose click falls in the rect; GUI y runs down from the top.</summary>
+		/// <summary>True in the mouse-up event of a click that falls in the rect; GUI y runs down from the top.</summary>
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
 			var r = Screen(position);
-			Host.buttons.Add(new Host.Drawing { rect = r, style = style });
-			return Host.click.HasValue && r.Contains(new Vector2(Host.click.Value.x, UnityEngine.Screen.height - Host.click.Value.y));
+			if (Event.current.type == EventType.Repaint)
+				Host.buttons.Add(new Host.Drawing { rect = r, style = style });
+			return Event.current.type == EventType.MouseUp && r.Contains(new Vector2(Host.click.Value.x, UnityEngine.Screen.height - Host.click.Value.y));
 		}
 
 		public static void BeginGroup(Rect position)
