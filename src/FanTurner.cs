@@ -27,9 +27,10 @@ public class FanTurner : Activateable
 			MathEx.CountDown(ref timer);
 		}
 		
-		// While slowing, the timer is held at 0.5 until the blades reach within 15 degrees past a
-		// multiple of 90, so the fan stops in a square pose.
-		if (timer < 0.5 && Mathf.Repeat(currentRotation, 90) > 15.0f) {
+		// While slowing, the timer is held as it passes 0.5 until the run-down from there, which
+		// turns the blades about turnSpeed / (8 * stopTime) degrees, would end within 15 degrees
+		// past a multiple of 90, so the fan stops in a square pose.
+		if (timer < 0.5 && timer >= 0.5f - Time.deltaTime && Mathf.Repeat(currentRotation + currentTurnSpeed * 0.125f / stopTime, 90) > 15.0f) {
 			timer = 0.5f;
 		}
 		

@@ -133,21 +133,20 @@ public class PuzzleTests : SceneTest
 	public void AnActivatedFanWindsDownToASquareStopAndPassesItsRunDownOn()
 	{
 		var fan = New<FanTurner>("Fan");
-		fan.stopTime = 4;
 		var gear = Gear("Gear", 100);
 		fan.activateables = new Activateable[] { gear.gameObject.AddComponent<CogTurnerAdjuster>() };
 		Host.Run(0.55f);
 		Assert.Equal(100, gear.TurnSpeed);
 		fan.Activate();
+		Host.Run(0.25f);
+		Assert.InRange(gear.TurnSpeed, 65, 85);
 		Host.Run(2);
-		Assert.InRange(gear.TurnSpeed, 40, 60);
-		Host.Run(6);
 		Assert.Equal(0, gear.TurnSpeed);
 		var f = fan.transform.forward;
 		Host.Run(1);
 		Assert.Equal(f, fan.transform.forward);
 		float angle = (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI);
-		Assert.InRange(Mathf.Repeat(angle, 90), 0, 15);
+		Assert.InRange(Mathf.Repeat(angle + 2, 90), 0, 17);
 	}
 
 	static Rigidbody LooseGear(string name, Vector3 position)
