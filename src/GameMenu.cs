@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class GameMenu : MonoBehaviour {
 	
@@ -45,6 +46,8 @@ public class GameMenu : MonoBehaviour {
 	
 	State menuState = State.GameMenu;
 	
+	List<AudioSource> silenced = new List<AudioSource>();
+	
 	// Use this for initialization
 	void Start () {
 		menuState = State.GameMenu;
@@ -76,8 +79,9 @@ public class GameMenu : MonoBehaviour {
 		// this object's own sounds, which the menu loop relies on.
 		AudioSource[] audios = FindObjectsOfTypeAll(typeof(AudioSource)) as AudioSource[];
 		foreach (AudioSource a in audios) {
-			if (a.gameObject != gameObject && a.GetComponent<BackgroundMusicController>() == null) {
+			if (a.enabled && a.gameObject != gameObject && a.GetComponent<BackgroundMusicController>() == null) {
 				a.enabled = false;
+				silenced.Add(a);
 			}
 		}
 		jukeBox.LoopClip("MenuLoop", 2f);
@@ -87,12 +91,14 @@ public class GameMenu : MonoBehaviour {
 		gameIsRunning = true;
 		Time.timeScale = 1;
 		
-		// Resuming re-enables every audio source, including any that were already disabled before
-		// the pause.
+		// Resuming re-enables the audio sources that the pause silenced, and no others.
 		AudioSource[] offAudios = FindObjectsOfTypeAll(typeof(AudioSource)) as AudioSource[];
 		foreach (AudioSource a in offAudios) {
-			a.enabled = true;
+			if (silenced.Contains(a)) {
+				a.enabled = true;
+			}
 		}
+		silenced.Clear();
 		
 		jukeBox.StopAllLoops();
 	}

@@ -137,6 +137,8 @@ public class MenuTests : SceneTest
 		Level("plateau_2");
 		var menu = Find<GameMenu>();
 		var ambient = New<AudioSource>("Ambient");
+		var off = New<AudioSource>("Off");
+		off.enabled = false;
 		var music = Find<BackgroundMusicController>();
 		Press("Menu");
 		Assert.Equal(0, Time.timeScale);
@@ -149,6 +151,7 @@ public class MenuTests : SceneTest
 		Click(menu.ResumeGameButtonEnglish);
 		Assert.Equal(1, Time.timeScale);
 		Assert.True(ambient.enabled);
+		Assert.False(off.enabled);
 		Assert.False(loop.isPlaying);
 	}
 
