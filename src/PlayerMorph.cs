@@ -167,9 +167,10 @@ public class PlayerMorph : MonoBehaviour
 
         MathEx.CountDown(ref smokeToGirlTimer);
         
-		// Smoke begins only once morphToSmokeTimer runs out, so it starts MORPH_TO_SMOKE_TIME
-		// after the morph press. The !isSmoke check keeps OnEnterSmoke from firing more than once.
-		if (IsMorphing && MathEx.CountDown(ref morphToSmokeTimer) && !isSmoke)
+		// Smoke begins only once morphToSmokeTimer runs out in a to-smoke state, so it starts
+		// MORPH_TO_SMOKE_TIME after the morph press. The !isSmoke check keeps OnEnterSmoke from
+		// firing more than once.
+		if ((state == State.GirlToSmoke || state == State.DemonToSmoke) && MathEx.CountDown(ref morphToSmokeTimer) && !isSmoke)
         {
 			isSmoke = true;
             SendMessage("OnEnterSmoke", SendMessageOptions.DontRequireReceiver);
