@@ -284,9 +284,9 @@ public class PlayerMovement : MonoBehaviour {
 				var acceptedMovement = flatMovement - blocked;
 				pushTimer = PUSH_TIME;
 				pushDirection = -contact.normal;
-				// The velocity change goes to the pushed body; the returned vector subtracts the
-				// sideways part from the player's own movement.
-				col.rigidbody.AddForce(flatMovement + acceptedMovement, ForceMode.VelocityChange);
+				// The blocked part goes to the pushed body as a velocity change; the returned vector
+				// subtracts the sideways part from the player's own movement.
+				col.rigidbody.AddForce(blocked, ForceMode.VelocityChange);
 				return -acceptedMovement;
 			}
 		}

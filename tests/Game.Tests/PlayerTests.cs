@@ -7,11 +7,12 @@ public class PlayerTests : SceneTest
 	class Listener : MonoBehaviour
 	{
 		public string said;
-		public int falls, landings;
+		public int falls, landings, smokes;
 		void GirlTalk() { said = "girl"; }
 		void DemonTalk() { said = "demon"; }
 		void OnFalling() { falls++; }
 		void OnLand() { landings++; }
+		void OnEnterSmoke() { smokes++; }
 	}
 
 	static Rigidbody Crate(Vector3 position)
@@ -111,6 +112,7 @@ public class PlayerTests : SceneTest
 		var player = Player();
 		var morph = player.GetComponent<PlayerMorph>();
 		var looks = player.GetComponent<AnimationGirl>();
+		var listener = player.gameObject.AddComponent<Listener>();
 		Host.Run(0.1f);
 		Host.Hold("Morph");
 		Host.Run(0.3f);
@@ -131,6 +133,7 @@ public class PlayerTests : SceneTest
 		Host.Run(1f);
 		Assert.False(looks.demonContainer.renderer.enabled);
 		Assert.True(looks.girlContainer.renderer.enabled);
+		Assert.Equal(1, listener.smokes);
 		Assert.DoesNotContain(Host.Log, l => l.StartsWith("Error"));
 	}
 
@@ -267,10 +270,11 @@ public class PlayerTests : SceneTest
 		var player = Player();
 		var crate = Crate(new Vector3(0, 0.5f, 3));
 		MorphToDemon();
-		Host.MouseAt(new Vector3(0, 0, 30));
+		Host.MouseAt(new Vector3(3, 0, 30));
 		Host.Hold("Move");
 		Host.Run(1.6f);
 		Assert.True(crate.transform.position.z > 4);
+		Assert.Equal(0, crate.transform.position.x, 1);
 		Assert.Equal(player.speedOfDemon, player.CurrentSpeed, 2);
 	}
 
