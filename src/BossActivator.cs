@@ -115,7 +115,7 @@ public class BossActivator : Activateable
 		float originalFOV = camera.fieldOfView;
 		Vector3 originalPos = cam.transform.position;
 		
-		Vector3 originalLocal = targetCamera.targetPosition;
+		Vector3 originalTarget = targetCamera.targetPosition;
 		
 		float t = 1;
 		while (t > 0)
@@ -124,7 +124,7 @@ public class BossActivator : Activateable
 			// t runs from 1 down to 0, so the camera starts at its original pose and ends at the
 			// target; the field of view ends at 42.5.
 			cam.transform.position = Vector3.Lerp(cameraTargetTransform.position, originalPos, Mathf.SmoothStep(0, 1, t));
-			targetCamera.SetTargetPosition(Vector3.Lerp(cameraTargetTransform.position - cameraTargetTransform.right, originalLocal, t));
+			targetCamera.SetTargetPosition(Vector3.Lerp(cameraTargetTransform.position - cameraTargetTransform.right, originalTarget, t));
 			camera.fieldOfView = Mathf.SmoothStep(42.5f, originalFOV, t);
 			yield return 0;
 		}

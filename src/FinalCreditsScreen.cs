@@ -85,10 +85,10 @@ public class FinalCreditsScreen : Activateable
 			
 			// This is the texture height scaled to the drawn width; because the width equals the
 			// texture width, it equals the texture height.
-			float scaledWidth = creditsListWidth / creditsList.width * creditsList.height;
+			float scaledHeight = creditsListWidth / creditsList.width * creditsList.height;
 			
-			Color flashWhiteColor = new Color(0, 0, 0, 0.65f);
-			GUI.color = flashWhiteColor;
+			Color dimColor = new Color(0, 0, 0, 0.65f);
+			GUI.color = dimColor;
 			
 			Rect fillMainMenuBackground = new Rect(0, 0, Screen.width, Screen.height);
 			GUI.DrawTexture(fillMainMenuBackground, fadeBlackTexture);
@@ -97,13 +97,13 @@ public class FinalCreditsScreen : Activateable
 			GUI.color = drawColor;
 			GUI.BeginGroup(creditsListRect);
 			// The list starts just below the visible area and moves up by the timer in pixels.
-			Rect scrolledTexture = new Rect(0, -(int)timer + creditsListHeight, creditsListWidth, scaledWidth);
+			Rect scrolledTexture = new Rect(0, -(int)timer + creditsListHeight, creditsListWidth, scaledHeight);
 			GUI.DrawTexture(scrolledTexture, creditsList);
 			GUI.EndGroup();
 			
 			// Scroll speed is proportional to the list height, at 1.5% of that height per second.
 			if (Event.current.type == EventType.Repaint)
-				timer += Time.deltaTime * scaledWidth * 0.015f;
+				timer += Time.deltaTime * scaledHeight * 0.015f;
 			
 			// The credits end when the music finishes, not when the list has scrolled out of view.
 			if (!audio.isPlaying) {

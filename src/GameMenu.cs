@@ -216,16 +216,16 @@ public class GameMenu : MonoBehaviour {
 			GUI.BeginGroup (optionsGroup);
 			
 			GUIStyle tmpSoundButton = Globals.AudioIsOn ? SoundButtonOn : SoundButtonOff;
-			Rect cheat = new Rect(0, buttonHeight * 0, buttonWidth, buttonHeight);
-			if (GUI.Button (cheat, "", tmpSoundButton)) {
+			Rect soundButton = new Rect(0, buttonHeight * 0, buttonWidth, buttonHeight);
+			if (GUI.Button (soundButton, "", tmpSoundButton)) {
 				// Setting this property also changes the master listener volume.
 				Globals.AudioIsOn = !Globals.AudioIsOn;
 				jukeBox.PlayClip("MenuHighlight");
 			}
 			
 			GUIStyle tmpVoiceButton = Globals.VoiceIsOn ? VoiceButtonOn : VoiceButtonOff;
-			Rect sound = new Rect(0, buttonHeight * 1, buttonWidth, buttonHeight);
-			if (GUI.Button (sound, "", tmpVoiceButton)) {
+			Rect voiceButton = new Rect(0, buttonHeight * 1, buttonWidth, buttonHeight);
+			if (GUI.Button (voiceButton, "", tmpVoiceButton)) {
 				Globals.VoiceIsOn = !Globals.VoiceIsOn;
 				jukeBox.PlayClip("MenuHighlight");
 			}

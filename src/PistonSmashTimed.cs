@@ -120,10 +120,10 @@ public class PistonSmashTimed : MonoBehaviour {
 			
 			// Progress runs from 0 to 1 over timeToSmash; past the end it is pinned at 1. For
 			// example, 0.5 s total with 0.2 s left gives 0.6 of smashDistance.
-			float effctiveSmashTimer = actionTimer > 0 ? (this.timeToSmash - actionTimer)/this.timeToSmash : 1;
+			float smashProgress = actionTimer > 0 ? (this.timeToSmash - actionTimer)/this.timeToSmash : 1;
 			// The axis is turned into world space, but the offset starts from the spawn position.
 			// Moving the piston's parent afterwards does not move the path.
-			rigidbody.MovePosition(this.initialPosition + this.transform.TransformDirection(axis) * effctiveSmashTimer * this.smashDistance);
+			rigidbody.MovePosition(this.initialPosition + this.transform.TransformDirection(axis) * smashProgress * this.smashDistance);
 			
 			if (actionTimer <= 0)
 			{
@@ -155,8 +155,8 @@ public class PistonSmashTimed : MonoBehaviour {
 			
 			// Progress runs back from 1 to 0 as the timer runs out, ending exactly at
 			// initialPosition.
-			float effctiveRetractTimer = actionTimer > 0 ? actionTimer/this.timeToRetract : 0;
-			rigidbody.MovePosition(this.initialPosition + this.transform.TransformDirection(axis) * effctiveRetractTimer * this.smashDistance);
+			float retractProgress = actionTimer > 0 ? actionTimer/this.timeToRetract : 0;
+			rigidbody.MovePosition(this.initialPosition + this.transform.TransformDirection(axis) * retractProgress * this.smashDistance);
 			
 			if (actionTimer <= 0)
 			{

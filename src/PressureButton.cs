@@ -47,14 +47,14 @@ public class PressureButton : MonoBehaviour {
 			currentPressDistance = MathEx.LinearChange(currentPressDistance, desiredPressDistance, 1);
 
 		// How much do we have to press to emmit light
-		var emmisivpe = Mathf.Clamp01((currentPressDistance/pressDistance-0.25f) * 2f);
+		var emissive = Mathf.Clamp01((currentPressDistance/pressDistance-0.25f) * 2f);
 
 		// Light
 		if (mat != null)
-			mat.SetColor("_Emmisive", new Color(0,0,0, emmisivpe));
+			mat.SetColor("_Emmisive", new Color(0,0,0, emissive));
 
 		// Trigger
-		if (emmisivpe >= 1f && !triggered) {
+		if (emissive >= 1f && !triggered) {
 			triggered = true;
 			Activate();
 		}
