@@ -95,11 +95,8 @@ public class BossActivator : Activateable
 
 		if (this.silkeHand != null)
 		{
-			ParticleEmitter[] pes = this.silkeHand.GetComponentsInChildren<ParticleEmitter>();
-			int arrayLength = pes.Length;
-			for (int i = 0; i < arrayLength; i++)
+			foreach (ParticleEmitter pe in this.silkeHand.GetComponentsInChildren<ParticleEmitter>())
 			{
-				ParticleEmitter pe = pes[i];	
 				pe.emit = true;
 			}
 		}
@@ -141,7 +138,9 @@ public class BossActivator : Activateable
 		// cameraTargetTransform.
 		while (stillFollowingCamera)
 		{
-			cam.transform.position = cameraTargetTransform.position;			targetCamera.SetTargetPosition(cameraTargetTransform.position - cameraTargetTransform.right);			yield return 0;
+			cam.transform.position = cameraTargetTransform.position;
+			targetCamera.SetTargetPosition(cameraTargetTransform.position - cameraTargetTransform.right);
+			yield return 0;
 		}
 	}
 }

@@ -22,15 +22,13 @@ public class CogTarget : MonoBehaviour
     {
         if (other.tag == "Cog" && !triggered)
         {
-            float dist;
-
             Vector3 cogPosition = other.transform.position;
 
             // Horizontal distance only: height is ignored, so a cog above or below the slot still
             // counts.
-            dist = Mathf.Sqrt(
+            float dist = Mathf.Sqrt(
                 Mathf.Pow(cogPosition.x - transform.position.x, 2) +
-                Mathf.Pow(other.transform.position.z - transform.position.z, 2));
+                Mathf.Pow(cogPosition.z - transform.position.z, 2));
             if (dist < triggerDistance)
             {
                 Debug.Log("Cog is placed");

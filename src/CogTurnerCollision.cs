@@ -23,8 +23,6 @@ public class CogTurnerCollision : MonoBehaviour {
 			
 			if( col != null ){
 				foreach(var p in Hub.GetAll<Collider>()){
-					string name = p.name;
-					
 					var rigidbody = p.rigidbody;
 					
 					var meshCol2 = p as  MeshCollider;

@@ -27,8 +27,7 @@ public class CubeSlide : Activateable
 		while (time < 1)
 		{
 			time = Mathf.Min(1, time + Time.deltaTime);
-			float s = time / 1;
-			transform.rotation = Quaternion.Slerp(currentRotation, targetRotation, Mathf.SmoothStep(0, 1, s));
+			transform.rotation = Quaternion.Slerp(currentRotation, targetRotation, Mathf.SmoothStep(0, 1, time));
 			yield return 0;
 		}
 		

@@ -51,8 +51,7 @@ public class FinalCreditsScreen : Activateable
 			GUI.DrawTexture(screen, fadeBlackTexture);
 			
 			Rect textBoxRect = new Rect((Screen.width - textBox.width) / 2, (Screen.height - textBox.height) / 2, textBox.width, textBox.height);
-			Color writeColor = new Color(1, 1, 1, 1);
-			GUI.color = writeColor;
+			GUI.color = Color.white;
 			
 			// OnGUI runs once for each GUI event, so the timer advances on the repaint alone.
 			if (Event.current.type == EventType.Repaint)
@@ -70,8 +69,7 @@ public class FinalCreditsScreen : Activateable
 			
 			break;
 		case State.Credits:
-			Color blackColor = new Color(0, 0, 0, 1);
-			GUI.color = blackColor;
+			GUI.color = Color.black;
 			
 			Rect backgroundForCreditsList = new Rect(0, 0, Screen.width, Screen.height);
 			GUI.DrawTexture(backgroundForCreditsList, fadeBlackTexture);
@@ -93,8 +91,7 @@ public class FinalCreditsScreen : Activateable
 			Rect fillMainMenuBackground = new Rect(0, 0, Screen.width, Screen.height);
 			GUI.DrawTexture(fillMainMenuBackground, fadeBlackTexture);
 			
-			Color drawColor = new Color(1, 1, 1, 1);
-			GUI.color = drawColor;
+			GUI.color = Color.white;
 			GUI.BeginGroup(creditsListRect);
 			// The list starts just below the visible area and moves up by the timer in pixels.
 			Rect scrolledTexture = new Rect(0, -(int)timer + creditsListHeight, creditsListWidth, scaledHeight);

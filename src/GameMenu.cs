@@ -161,8 +161,7 @@ public class GameMenu : MonoBehaviour {
 		GUI.DrawTexture(fillMainMenuBackground, fadeBlackTexture);
 		
 		GUI.depth = 0;
-		Color drawColor = new Color(1, 1, 1, 1);
-		GUI.color = drawColor;
+		GUI.color = Color.white;
 		
 		
 		// All button geometry comes from the resume button's background texture, so every button
@@ -274,8 +273,7 @@ public class GameMenu : MonoBehaviour {
 			Rect leaveGameButton2 = new Rect(0, buttonHeight * 2, buttonWidth, buttonHeight);
 			GUI.DrawTexture(leaveGameButton2, QuitToMainMenuButton.normal.background);
 			
-			Color restoreColor = new Color(1, 1, 1, 1);
-			GUI.color = restoreColor;
+			GUI.color = Color.white;
 			
 			// Yes and No share the fourth row and split it in half.
 			Rect yesButton = new Rect(0, buttonHeight * 3, buttonWidth / 2, buttonHeight);

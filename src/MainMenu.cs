@@ -94,7 +94,7 @@ public class MainMenu : MonoBehaviour {
 		// The background is drawn with GUI.color black, so it fills the screen black before the
 		// zoomed image goes on top.
 		Rect background = new Rect (0, 0, Screen.width, Screen.height);
-		Color bgcolor = new Color(0, 0, 0, 1); GUI.color = bgcolor;
+		GUI.color = Color.black;
 		GUI.DrawTexture(background, images[index]);
 		
 		// Blend tints the image toward black: 0 is fully black and 1 is full brightness.
@@ -102,19 +102,7 @@ public class MainMenu : MonoBehaviour {
 		GUI.color = c;
 		
 		// Find screen ratios
-		float ih = (float)currentImage.height/(float)currentImage.width;
-		float iw = (float)currentImage.width/(float)currentImage.height;
-		
-		float sr = (float)Screen.width/(float)Screen.height;
-		// Size 
-		float startX = 0;
-		float startY = 0;
-		float endX 	= 0;
-		float endY 	= 0;
-		
-		// Size nad location 
-		float sx = 0;
-		float sy = 0;
+		float ih = (float)currentImage.height/currentImage.width;
 		
 		float x = Screen.width;
 		float y = x * 9.0f/16.0f;
@@ -122,10 +110,11 @@ public class MainMenu : MonoBehaviour {
 		
 		// Height of the letterbox bar: the gap left when a full-width 16:9 strip is centred
 		// vertically. For example, 1920x1200 gives (1200 - 1080)/2 = 60 pixels top and bottom.
-		startY = (Screen.height - Screen.width * 9.0f/16.0f)/2;
+		float startY = (Screen.height - Screen.width * 9.0f/16.0f)/2;
 		
-		sx = p.x + l.x;
-		sy = p.y + l.y;
+		// Size and location
+		float sx = p.x + l.x;
+		float sy = p.y + l.y;
 		
 		// Location and push are fractions of the 16:9 strip. The zoom term re-centres the enlarged
 		// image; at zoom 1.2 it shifts left by 0.1 of the screen width.
@@ -137,13 +126,11 @@ public class MainMenu : MonoBehaviour {
 		// the strip.
 		float h = Screen.width*zoom * ih;
 		
-		endY = (Screen.height - Screen.width * 9.0f/16.0f)/2;
-		
 		Rect r = new Rect (Mathf.Round(sx), Mathf.Round(sy), Mathf.Round(w), Mathf.Round(h));
 		
 		GUI.DrawTexture(r, currentImage, ScaleMode.StretchToFill);
 		
-		Color bg2color = new Color(0, 0, 0, 1); GUI.color = bg2color;
+		GUI.color = Color.black;
 		// The bars are drawn in black over the image so that zoomed or pushed content never shows
 		// outside the 16:9 strip.
 		Rect rect1 = new Rect(0, 0, Screen.width, startY);

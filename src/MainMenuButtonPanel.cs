@@ -143,8 +143,7 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				Rect bkgd = new Rect (0, 0, Screen.width, Screen.height);
 				GUI.DrawTexture(bkgd, fadeBlackTexture);
 				
-				Color col2 = new Color (1,1,1, 1);
-				GUI.color = col2;
+				GUI.color = Color.white;
 				GUI.DrawTexture(loadingImage, loading);
 				
 				// OnGUI runs several times per frame (layout and repaint events), so the timer
@@ -177,13 +176,11 @@ public class MainMenuButtonPanel : MonoBehaviour {
 					// This draws only for the click event's pass. The lasting fade comes from the
 					// Loading state on later frames.
 					Rect loadingImage = new Rect ((Screen.width - loading.width)/2, (Screen.height - loading.height)/2, loading.width, loading.height);
-					Color col = new Color (0,0,0, 1);
-					GUI.color = col;
+					GUI.color = Color.black;
 					Rect bkgd = new Rect (0, 0, Screen.width, Screen.height);
 					GUI.DrawTexture(bkgd, fadeBlackTexture);
 				
-					Color col2 = new Color (1,1,1, 1);
-					GUI.color = col2;
+					GUI.color = Color.white;
 					GUI.DrawTexture(loadingImage, loading);
 					
 					// Needs a CustomCursor on this GameObject; it hides the custom cursor during
@@ -237,7 +234,7 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				{
 					this.jukeBox.PlayClip("MenuHighlight");
 					
-					Globals.IsDansk = Globals.IsDansk ? false : true;
+					Globals.IsDansk = !Globals.IsDansk;
 				}
 			GUI.EndGroup();
 		}
@@ -259,7 +256,7 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				Rect audioRect = new Rect (0, height*0, width, height);
 				if (GUI.Button(audioRect, "", audioButton))
 				{
-					Globals.AudioIsOn = Globals.AudioIsOn ? false : true;
+					Globals.AudioIsOn = !Globals.AudioIsOn;
 					this.jukeBox.PlayClip("MenuHighlight");
 				}
 				
@@ -267,7 +264,7 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				Rect voiceRect = new Rect (0, height*1, width, height);
 				if (GUI.Button(voiceRect, "", voiceButton))
 				{
-					Globals.VoiceIsOn = Globals.VoiceIsOn ? false : true;
+					Globals.VoiceIsOn = !Globals.VoiceIsOn;
 					this.jukeBox.PlayClip("MenuHighlight");
 				}
 				
@@ -275,7 +272,7 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				Rect musicRect = new Rect (0, height*2, width, height);
 				if (GUI.Button(musicRect, "", musicButton))
 				{
-					Globals.MusicIsOn = Globals.MusicIsOn ? false : true;
+					Globals.MusicIsOn = !Globals.MusicIsOn;
 					this.jukeBox.PlayClip("MenuHighlight");
 				}
 				
@@ -309,8 +306,7 @@ public class MainMenuButtonPanel : MonoBehaviour {
 				Rect bkgd = new Rect (0, 0, Screen.width, Screen.height);
 				GUI.DrawTexture(bkgd, fadeBlackTexture);
 				
-				Color col2 = new Color (1,1,1, 1);
-				GUI.color = col2;
+				GUI.color = Color.white;
 				GUI.BeginGroup (center);
 				// The list starts just below the bottom edge, at y = h, and scrolls up as
 				// creditsPos grows.

@@ -139,7 +139,7 @@ public class PlayerMorph : MonoBehaviour
 
     void Update()
     {
-		blobShadow.orthographicSize = girlRadius*1f + DemonSize01*demonRadius;
+		blobShadow.orthographicSize = girlRadius + DemonSize01*demonRadius;
 
 		// Outside the demon-bound states the timer counts back down, which shrinks DemonSize01
 		// toward zero.

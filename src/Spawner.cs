@@ -10,7 +10,7 @@ public class Spawner : Activateable
     /// </summary>
     public override void Activate()
     {
-        var a = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
+        Instantiate(prefab, transform.position, transform.rotation);
 
         base.Activate();
     }
