@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// PlayerMobvement controls the player character movement
+/// PlayerMovement controls the player character movement
 /// including being smoke and being affected by smoke
 /// </summary>
 [RequireComponent(typeof(PlayerMorph))]

@@ -39,13 +39,13 @@ public class SmokeBlower : Activateable {
 
 			var dist = other.transform.position - transform.position;
 			var projectedDist = Vector3.Project(dist, transform.forward);
-			var pot = projectedDist.magnitude;
+			var forwardDist = projectedDist.magnitude;
 
 			// Only the forward distance along the blower axis counts; sideways offset is ignored.
-			if (pot > endDist)
+			if (forwardDist > endDist)
 				return;
 
-			var lerp = pot / endDist;
+			var lerp = forwardDist / endDist;
 			// Force blends from power at the mouth to powerAtEnd at the end: halfway gives their
 			// average, times amplify.
 			movement.AddSmokeForce(transform.forward * Mathf.Lerp(power,powerAtEnd,lerp) * amplify);
@@ -64,12 +64,12 @@ public class SmokeBlower : Activateable {
 			
 			var dist = other.transform.position - transform.position;
 			var projectedDist = Vector3.Project(dist, transform.forward);
-			var pot = projectedDist.magnitude;
+			var forwardDist = projectedDist.magnitude;
 			
-			if (pot > endDist)
+			if (forwardDist > endDist)
 				return;
 			
-			var lerp = pot / endDist;
+			var lerp = forwardDist / endDist;
 			movement.AddSmokeForce(transform.forward * Mathf.Lerp(power,powerAtEnd,lerp) * amplify);
 		}
 	}
